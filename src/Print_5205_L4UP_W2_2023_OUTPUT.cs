@@ -1,0 +1,209 @@
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2023;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace FireFormPDF.Forms2023
+{
+    /// <summary>
+    /// Prints W-2 records four to a page. In the default mode consecutive records fill slots 1 to
+    /// 4; in the same-recipient mode each record is copied into all four slots of its own page.
+    /// </summary>
+    [FormType("W-2")]
+    [FormYear(2023)]
+    [Print("5205_L4UP-W2-2023_OUTPUT.pdf")]
+    public class Print_5205_L4UP_W2_2023_OUTPUT : IPrint
+    {
+
+        /// <summary>
+        /// Must match an embedded resource name; GetManifestResourceStream returns null when it
+        /// does not.
+        /// </summary>
+        public const string RESOURCE_NAME = "30a06dd8-6901-4ea6-8448-4e3b679eb99a";
+        public const int FORMS_PER_PAGE = 4;
+
+        public List<IW_2> ExtractOperableItems(List<object> objects)
+        {
+            var thisType = typeof(IW_2);
+
+            // Keeps input order, which decides slot placement. A null entry throws, since GetType
+            // is called on every item.
+            var result = objects.Where(q => thisType.IsAssignableFrom(q.GetType())).Select(q => (IW_2)q).ToList();
+
+            return result;
+        }
+
+        public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
+        {
+            var validObjects = ExtractOperableItems(forms);
+
+            if (validObjects.Count == 0)
+            {
+                throw new System.Exception("No printable forms found");
+            }
+
+            var data = new List<List<FieldData>>();
+            foreach (IW_2 form in validObjects)
+            {
+                // Items must be FireFormData.Forms2023.W_2; for any other IW_2 the as-cast yields
+                // null.
+                FireFormData.Forms2023.W_2 e = form as FireFormData.Forms2023.W_2;
+                var d = e.ToFieldData();
+
+                data.Add(d);
+            }
+
+            var filledData = FillFormsData(data, 4, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage, parameters.DefaultData);
+
+            var assembly = Assembly.GetExecutingAssembly();
+            var templateResource = assembly.GetManifestResourceStream(RESOURCE_NAME);
+
+            var generate = new Generate(templateResource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Copy);
+
+            foreach (var pageData in filledData)
+            {
+                generate.ApplyDataToPage(pageData);
+            }
+
+            // The PDF goes through a temp file and is read fully into memory so the file can be
+            // deleted before the stream is returned.
+            string path = Path.GetTempFileName();
+
+            generate.Save(path);
+
+            MemoryStream memory = new MemoryStream(File.ReadAllBytes(path));
+            memory.Position = 0;
+            File.Delete(path);
+
+            return memory;
+        }
+
+        public void Print(List<object> forms, PrintParameters parameters)
+        {
+            var validObjects = ExtractOperableItems(forms);
+
+            if (validObjects.Count == 0)
+            {
+                throw new System.Exception("No printable forms found");
+            }
+
+            var data = new List<List<FieldData>>();
+            foreach (IW_2 form in validObjects)
+            {
+                FireFormData.Forms2023.W_2 e = form as FireFormData.Forms2023.W_2;
+                var d = e.ToFieldData();
+
+                data.Add(d);
+            }
+
+            var filledData = FillFormsData(data, 4, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage, parameters.DefaultData);
+
+            var assembly = Assembly.GetExecutingAssembly();
+            var templateResource = assembly.GetManifestResourceStream(RESOURCE_NAME);
+
+            var generate = new Generate(templateResource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Copy);
+
+            foreach (var pageData in filledData)
+            {
+                generate.ApplyDataToPage(pageData);
+            }
+
+            var outPaths = generate.SaveToFiles();
+
+            var render = new Render(outPaths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
+        }
+
+
+        /// <summary>
+        /// Field names containing "#" get the slot number appended, e.g. "A#" in the third slot
+        /// becomes "A#3".
+        /// </summary>
+        private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage, List<FieldData> defaultData)
+        {
+            var result = new List<List<FieldData>>();
+
+            if (sameRecipientPerPage)
+            {
+                foreach (var d in data)
+                {
+                    var pageData = new List<FieldData>();
+
+                    for (int formNo = 1; formNo <= numberOfFormsPerPage; formNo++)
+                    {
+                        foreach (var fieldData in d)
+                        {
+                            var newFieldData = fieldData.Clone();
+
+                            if (newFieldData.Name.Contains("#"))
+                            {
+                                newFieldData.Name += formNo;
+                            }
+
+                            pageData.Add(newFieldData);
+                        }
+
+                        //дефолтные данные общие для страницы 
+                        if (defaultData.Count > 0)
+                        {
+                            pageData.AddRange(defaultData);
+                        }
+                    }
+                    result.Add(pageData);
+                }
+            }
+            else
+            {
+                var formNo = 1;
+                var pageData = new List<FieldData>();
+
+                foreach (var d in data)
+                {
+                    foreach (var fieldData in d)
+                    {
+                        // The suffix goes on the clone, so the four copies of one record differ
+                        // only in name.
+                        var newFieldData = fieldData.Clone();
+
+                        if (newFieldData.Name.Contains("#"))
+                        {
+                            newFieldData.Name += formNo;
+                        }
+
+                        pageData.Add(newFieldData);
+                    }
+
+                    //дефолтные данные общие для страницы 
+                    if (defaultData.Count > 0)
+                    {
+                        // Matching is on the text end, so slot 1 also takes a default named "X11".
+                        var filteredData = defaultData.Where(q => q.Name.EndsWith(formNo.ToString())).ToList();
+                        pageData.AddRange(filteredData);
+                    }
+
+                    // The fourth record closes the page; the slot resets to 0 and the increment
+                    // below makes it 1.
+                    if (formNo >= numberOfFormsPerPage)
+                    {
+                        result.Add(pageData);
+                        formNo = 0;
+                        pageData = new List<FieldData>();
+                    }
+
+                    formNo++;
+                }
+
+                // Example: 6 records give a full page (slots 1 to 4) and this partial page (slots
+                // 1 and 2).
+                if (pageData.Count > 0)
+                {
+                    result.Add(pageData);
+                }
+            }
+
+            return result;
+        }
+    }
+}
