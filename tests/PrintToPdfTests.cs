@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using FireFormData.Forms2023;
+using FireFormInterfaces;
+using FireFormPDF.Forms2023;
+using iTextSharp.text.pdf;
+using Xunit;
+
+namespace FireFormPDF.Tests
+{
+    public class PrintToPdfTests
+    {
+        [Theory]
+        [MemberData(nameof(Forms.All), MemberType = typeof(Forms))]
+        public void PrintToPDF_PutsEachRecordOnItsPageInItsSlot(Type printClass, PrintParameters.FormKindEnum differentRecipients, int formsPerPage)
+        {
+            var parameters = new PrintParameters { FormKind = differentRecipients };
+            var pdf = new PdfReader(Forms.Create(printClass).PrintToPDF(Forms.Records(2), parameters));
+
+            Assert.Equal(formsPerPage == 4 ? 1 : 2, pdf.NumberOfPages);
+            if (formsPerPage == 0)
+            {
+                Assert.Empty(Forms.Texts(pdf, 1).Concat(Forms.Texts(pdf, 2)));
+                return;
+            }
+            var template = Forms.Template(printClass);
+            for (int n = 1; n <= 2; n++)
+            {
+                int page = (n - 1) / formsPerPage + 1;
+                int slot = (n - 1) % formsPerPage + 1;
+                foreach (var (field, text) in Forms.Shown(n))
+                {
+                    Assert.True(Forms.IsDrawnIn(pdf, page, template, field + slot, text), $"{text} in {field}{slot} on page {page}");
+                }
+                for (int otherPage = 1; otherPage <= pdf.NumberOfPages; otherPage++)
+                {
+                    Assert.Equal(otherPage == page, Forms.Texts(pdf, otherPage).Any(t => t.Text == Forms.Shown(n)[0].Text));
+                }
+            }
+        }
+
+        [Fact]
+        public void FourPerPage_SixRecordsFillSlotsOneToFourThenOneAndTwo()
+        {
+            var parameters = new PrintParameters { FormKind = PrintParameters.FormKindEnum.SameRecipientPerPage };
+            var pdf = new PdfReader(new Print_5218_L4DN_W2_2023_Output().PrintToPDF(Forms.Records(6), parameters));
+            var template = Forms.Template(typeof(Print_5218_L4DN_W2_2023_Output));
+
+            Assert.Equal(2, pdf.NumberOfPages);
+            for (int n = 1; n <= 6; n++)
+            {
+                Assert.True(Forms.IsDrawnIn(pdf, (n - 1) / 4 + 1, template, "BoxA#" + ((n - 1) % 4 + 1), Forms.Shown(n)[0].Text));
+            }
+            Assert.Equal(2, Forms.Texts(pdf, 2).Count(t => t.Text.EndsWith("11-22-3333")));
+        }
+
+        [Fact]
+        public void SameRecipientMode_GivesEachRecordAPageWithFourLikeSlots()
+        {
+            var parameters = new PrintParameters { FormKind = PrintParameters.FormKindEnum.SameRecipientPerPage };
+            var pdf = new PdfReader(new Print_5205_L4UP_W2_2023_OUTPUT().PrintToPDF(Forms.Records(2), parameters));
+            var template = Forms.Template(typeof(Print_5205_L4UP_W2_2023_OUTPUT));
+
+            Assert.Equal(2, pdf.NumberOfPages);
+            for (int n = 1; n <= 2; n++)
+            {
+                for (int slot = 1; slot <= 4; slot++)
+                {
+                    Assert.True(Forms.IsDrawnIn(pdf, n, template, "BoxA#" + slot, Forms.Shown(n)[0].Text));
+                }
+            }
+        }
+
+        [Fact]
+        public void DefaultData_GoesToTheFilledSlotItsNameEndsWith()
+        {
+            var parameters = new PrintParameters { FormKind = PrintParameters.FormKindEnum.OriginalForm };
+            parameters.DefaultData.Add(new FieldData { Name = "BoxD#2", Value = "CONTROL-2" });
+            parameters.DefaultData.Add(new FieldData { Name = "BoxD#3", Value = "CONTROL-3" });
+            var pdf = new PdfReader(new Print_5205_L4UP_W2_2023_OUTPUT().PrintToPDF(Forms.Records(2), parameters));
+
+            Assert.True(Forms.IsDrawnIn(pdf, 1, Forms.Template(typeof(Print_5205_L4UP_W2_2023_OUTPUT)), "BoxD#2", "CONTROL-2"));
+            Assert.DoesNotContain(Forms.Texts(pdf, 1), t => t.Text == "CONTROL-3");
+        }
+
+        [Theory]
+        [InlineData(true, PrintParameters.PrintTypeEnum.Completed)]
+        [InlineData(false, PrintParameters.PrintTypeEnum.Copy)]
+        public void DraftMarkAndTemplatePage_FollowTheParameters(bool isDraft, PrintParameters.PrintTypeEnum printType)
+        {
+            var parameters = new PrintParameters { IsDraft = isDraft, PrintType = printType };
+            var pdf = new PdfReader(new PrintW2_Copy2_2023_FrVwng().PrintToPDF(Forms.Records(1), parameters));
+            var content = Encoding.Latin1.GetString(pdf.GetPageContent(1));
+
+            Assert.Equal(isDraft, content.Contains("(DRAFT)Tj"));
+            // Only the Completed print type draws the template page under the data.
+            Assert.Equal(printType == PrintParameters.PrintTypeEnum.Completed, Regex.IsMatch(content, @"/\S+ Do\b"));
+            Assert.True(Forms.IsDrawnIn(pdf, 1, Forms.Template(typeof(PrintW2_Copy2_2023_FrVwng)), "BoxA#1", Forms.Shown(1)[0].Text));
+        }
+
+        [Fact]
+        public void PrintToPDF_FailsWithoutAW2()
+        {
+            var error = Assert.Throws<Exception>(() => new Print_5204_LW2D1_2023_FrVwing().PrintToPDF(new List<object> { "not a W-2" }, new PrintParameters()));
+            Assert.Equal("No printable forms found", error.Message);
+        }
+
+        [Fact]
+        public void ToFieldData_WritesAmountsInvariantlyChecksAsXAndUnsetAsEmpty()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var fields = new W_2 { WagesTipsOtherCompensation = 1234.5m, RetirementPlan = true }.ToFieldData();
+
+                Assert.All(fields, f => Assert.EndsWith("#", f.Name));
+                Assert.Equal("1234.50", fields.Single(f => f.Name == "Box1#").Value);
+                Assert.Equal("X", fields.Single(f => f.Name == "Box13Retirement#").Value);
+                Assert.Equal("", fields.Single(f => f.Name == "Box13Statutory#").Value);
+                Assert.Equal("", fields.Single(f => f.Name == "Box2#").Value);
+                Assert.Equal("", fields.Single(f => f.Name == "BoxA#").Value);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+    }
+}
