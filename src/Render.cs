@@ -29,6 +29,9 @@ namespace FireFormPDF
 
         public void PrintPdf()
         {
+            // By default numbers are written with two decimals, which moves a stretched page by
+            // up to half a point.
+            ByteBuffer.HighPrecision = true;
             foreach (var file in files)
             {
                 var reader = new PdfReader(file);

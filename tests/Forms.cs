@@ -73,21 +73,54 @@ namespace FireFormPDF.Tests
             return new PdfReader(typeof(Generate).Assembly.GetManifestResourceStream(resourceName));
         }
 
-        /// <summary>
-        /// The texts drawn on a page with their positions.
-        /// </summary>
-        public static List<(float X, float Y, string Text)> Texts(PdfReader pdf, int page)
+        public static string Content(PdfReader pdf, int page)
         {
-            var content = Encoding.Latin1.GetString(pdf.GetPageContent(page));
+            return Encoding.Latin1.GetString(pdf.GetPageContent(page));
+        }
+
+        /// <summary>
+        /// The texts drawn by a page's content, with their positions.
+        /// </summary>
+        public static List<(float X, float Y, string Text)> Texts(string content)
+        {
             return Regex.Matches(content, @"1 0 0 1 (\S+) (\S+) Tm\s*\((.*?)\)Tj")
                 .Select(m => (float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), m.Groups[3].Value))
                 .ToList();
         }
 
-        public static bool IsDrawnIn(PdfReader pdf, int page, PdfReader template, string field, string text)
+        /// <summary>
+        /// Asserts that the pages, given by their contents, show each record on its page and in
+        /// its slot, and nothing on the backers.
+        /// </summary>
+        public static void AssertPlaced(List<string> pages, Type printClass, int recordCount, int formsPerPage)
+        {
+            if (formsPerPage == 0)
+            {
+                Assert.Equal(recordCount, pages.Count);
+                Assert.Empty(pages.SelectMany(Texts));
+                return;
+            }
+            Assert.Equal((recordCount + formsPerPage - 1) / formsPerPage, pages.Count);
+            var template = Template(printClass);
+            for (int n = 1; n <= recordCount; n++)
+            {
+                int page = (n - 1) / formsPerPage;
+                int slot = (n - 1) % formsPerPage + 1;
+                foreach (var (field, text) in Shown(n))
+                {
+                    Assert.True(IsDrawnIn(pages[page], template, field + slot, text), $"{text} in {field}{slot} on page {page + 1}");
+                }
+                for (int otherPage = 0; otherPage < pages.Count; otherPage++)
+                {
+                    Assert.Equal(otherPage == page, Texts(pages[otherPage]).Any(t => t.Text == Shown(n)[0].Text));
+                }
+            }
+        }
+
+        public static bool IsDrawnIn(string content, PdfReader template, string field, string text)
         {
             var box = template.AcroFields.GetFieldPositions(field);
-            return Texts(pdf, page).Any(t => t.Text == text && t.X >= box[1] && t.X <= box[3] && t.Y >= box[2] && t.Y <= box[4]);
+            return Texts(content).Any(t => t.Text == text && t.X >= box[1] && t.X <= box[3] && t.Y >= box[2] && t.Y <= box[4]);
         }
     }
 }

@@ -21,26 +21,8 @@ namespace FireFormPDF.Tests
             var parameters = new PrintParameters { FormKind = differentRecipients };
             var pdf = new PdfReader(Forms.Create(printClass).PrintToPDF(Forms.Records(2), parameters));
 
-            Assert.Equal(formsPerPage == 4 ? 1 : 2, pdf.NumberOfPages);
-            if (formsPerPage == 0)
-            {
-                Assert.Empty(Forms.Texts(pdf, 1).Concat(Forms.Texts(pdf, 2)));
-                return;
-            }
-            var template = Forms.Template(printClass);
-            for (int n = 1; n <= 2; n++)
-            {
-                int page = (n - 1) / formsPerPage + 1;
-                int slot = (n - 1) % formsPerPage + 1;
-                foreach (var (field, text) in Forms.Shown(n))
-                {
-                    Assert.True(Forms.IsDrawnIn(pdf, page, template, field + slot, text), $"{text} in {field}{slot} on page {page}");
-                }
-                for (int otherPage = 1; otherPage <= pdf.NumberOfPages; otherPage++)
-                {
-                    Assert.Equal(otherPage == page, Forms.Texts(pdf, otherPage).Any(t => t.Text == Forms.Shown(n)[0].Text));
-                }
-            }
+            var pages = Enumerable.Range(1, pdf.NumberOfPages).Select(page => Forms.Content(pdf, page)).ToList();
+            Forms.AssertPlaced(pages, printClass, 2, formsPerPage);
         }
 
         [Fact]
@@ -48,14 +30,9 @@ namespace FireFormPDF.Tests
         {
             var parameters = new PrintParameters { FormKind = PrintParameters.FormKindEnum.SameRecipientPerPage };
             var pdf = new PdfReader(new Print_5218_L4DN_W2_2023_Output().PrintToPDF(Forms.Records(6), parameters));
-            var template = Forms.Template(typeof(Print_5218_L4DN_W2_2023_Output));
 
-            Assert.Equal(2, pdf.NumberOfPages);
-            for (int n = 1; n <= 6; n++)
-            {
-                Assert.True(Forms.IsDrawnIn(pdf, (n - 1) / 4 + 1, template, "BoxA#" + ((n - 1) % 4 + 1), Forms.Shown(n)[0].Text));
-            }
-            Assert.Equal(2, Forms.Texts(pdf, 2).Count(t => t.Text.EndsWith("11-22-3333")));
+            var pages = Enumerable.Range(1, pdf.NumberOfPages).Select(page => Forms.Content(pdf, page)).ToList();
+            Forms.AssertPlaced(pages, typeof(Print_5218_L4DN_W2_2023_Output), 6, 4);
         }
 
         [Fact]
@@ -70,7 +47,7 @@ namespace FireFormPDF.Tests
             {
                 for (int slot = 1; slot <= 4; slot++)
                 {
-                    Assert.True(Forms.IsDrawnIn(pdf, n, template, "BoxA#" + slot, Forms.Shown(n)[0].Text));
+                    Assert.True(Forms.IsDrawnIn(Forms.Content(pdf, n), template, "BoxA#" + slot, Forms.Shown(n)[0].Text));
                 }
             }
         }
@@ -83,8 +60,8 @@ namespace FireFormPDF.Tests
             parameters.DefaultData.Add(new FieldData { Name = "BoxD#3", Value = "CONTROL-3" });
             var pdf = new PdfReader(new Print_5205_L4UP_W2_2023_OUTPUT().PrintToPDF(Forms.Records(2), parameters));
 
-            Assert.True(Forms.IsDrawnIn(pdf, 1, Forms.Template(typeof(Print_5205_L4UP_W2_2023_OUTPUT)), "BoxD#2", "CONTROL-2"));
-            Assert.DoesNotContain(Forms.Texts(pdf, 1), t => t.Text == "CONTROL-3");
+            Assert.True(Forms.IsDrawnIn(Forms.Content(pdf, 1), Forms.Template(typeof(Print_5205_L4UP_W2_2023_OUTPUT)), "BoxD#2", "CONTROL-2"));
+            Assert.DoesNotContain(Forms.Texts(Forms.Content(pdf, 1)), t => t.Text == "CONTROL-3");
         }
 
         [Theory]
@@ -94,12 +71,12 @@ namespace FireFormPDF.Tests
         {
             var parameters = new PrintParameters { IsDraft = isDraft, PrintType = printType };
             var pdf = new PdfReader(new PrintW2_Copy2_2023_FrVwng().PrintToPDF(Forms.Records(1), parameters));
-            var content = Encoding.Latin1.GetString(pdf.GetPageContent(1));
+            var content = Forms.Content(pdf, 1);
 
             Assert.Equal(isDraft, content.Contains("(DRAFT)Tj"));
             // Only the Completed print type draws the template page under the data.
             Assert.Equal(printType == PrintParameters.PrintTypeEnum.Completed, Regex.IsMatch(content, @"/\S+ Do\b"));
-            Assert.True(Forms.IsDrawnIn(pdf, 1, Forms.Template(typeof(PrintW2_Copy2_2023_FrVwng)), "BoxA#1", Forms.Shown(1)[0].Text));
+            Assert.True(Forms.IsDrawnIn(content, Forms.Template(typeof(PrintW2_Copy2_2023_FrVwng)), "BoxA#1", Forms.Shown(1)[0].Text));
         }
 
         [Fact]
