@@ -6,7 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using FireFormData.Forms2023;
 using FireFormInterfaces;
-using FireFormPDF;
 using FireFormPDF.Forms2023;
 using iTextSharp.text.pdf;
 using Xunit;
