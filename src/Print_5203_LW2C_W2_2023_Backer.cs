@@ -55,7 +55,7 @@ namespace FireFormPDF.Forms2023
                 data.Add(d);
             }
 
-            var filledData = FillFormsData(data, 0, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage, parameters.DefaultData);
+            var filledData = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage, parameters.DefaultData);
 
             var assembly = Assembly.GetExecutingAssembly();
             var templateResource = assembly.GetManifestResourceStream(RESOURCE_NAME);
@@ -98,7 +98,7 @@ namespace FireFormPDF.Forms2023
                 data.Add(d);
             }
 
-            var filledData = FillFormsData(data, 0, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage, parameters.DefaultData);
+            var filledData = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage, parameters.DefaultData);
 
             var assembly = Assembly.GetExecutingAssembly();
             var templateResource = assembly.GetManifestResourceStream(RESOURCE_NAME);
