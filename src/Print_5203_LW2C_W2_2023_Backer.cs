@@ -49,10 +49,10 @@ namespace FireFormPDF.Forms2023
             {
                 // Items must be FireFormData.Forms2023.W_2; for any other IW_2 the as-cast yields
                 // null.
-                FireFormData.Forms2023.W_2 e = form as FireFormData.Forms2023.W_2;
-                var d = e.ToFieldData();
+                FireFormData.Forms2023.W_2 w2 = form as FireFormData.Forms2023.W_2;
+                var formData = w2.ToFieldData();
 
-                data.Add(d);
+                data.Add(formData);
             }
 
             var filledData = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage, parameters.DefaultData);
@@ -92,10 +92,10 @@ namespace FireFormPDF.Forms2023
             var data = new List<List<FieldData>>();
             foreach (IW_2 form in validObjects)
             {
-                FireFormData.Forms2023.W_2 e = form as FireFormData.Forms2023.W_2;
-                var d = e.ToFieldData();
+                FireFormData.Forms2023.W_2 w2 = form as FireFormData.Forms2023.W_2;
+                var formData = w2.ToFieldData();
 
-                data.Add(d);
+                data.Add(formData);
             }
 
             var filledData = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage, parameters.DefaultData);
@@ -127,14 +127,14 @@ namespace FireFormPDF.Forms2023
 
             if (sameRecipientPerPage)
             {
-                foreach (var d in data)
+                foreach (var formData in data)
                 {
                     var pageData = new List<FieldData>();
 
                     // With zero slots this loop never runs, so the page stays empty.
                     for (int formNo = 1; formNo <= numberOfFormsPerPage; formNo++)
                     {
-                        foreach (var fieldData in d)
+                        foreach (var fieldData in formData)
                         {
                             // The suffix goes on the clone, not on the field from ToFieldData.
                             var newFieldData = fieldData.Clone();
@@ -161,9 +161,9 @@ namespace FireFormPDF.Forms2023
                 var formNo = 1;
                 var pageData = new List<FieldData>();
 
-                foreach (var d in data)
+                foreach (var formData in data)
                 {
-                    foreach (var fieldData in d)
+                    foreach (var fieldData in formData)
                     {
                         var newFieldData = fieldData.Clone();
 
