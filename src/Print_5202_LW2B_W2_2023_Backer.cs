@@ -30,9 +30,7 @@ namespace FireFormPDF.Forms2023
             var thisType = typeof(IW_2);
 
             // Keeps input order. A null entry throws, since GetType is called on every item.
-            var result = objects.Where(q => thisType.IsAssignableFrom(q.GetType())).Select(q => (IW_2)q).ToList();
-
-            return result;
+            return objects.Where(q => thisType.IsAssignableFrom(q.GetType())).Select(q => (IW_2)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)

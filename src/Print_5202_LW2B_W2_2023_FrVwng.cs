@@ -32,8 +32,7 @@ namespace FireFormPDF.Forms2023
             Type typeToExtract = typeof(IW_2);
 
             // A null element in the list throws here, because GetType is called on it.
-            List<IW_2> forms2023 = objects.Where(q => typeToExtract.IsAssignableFrom(q.GetType())).Select(q => (IW_2)q).ToList();
-            return forms2023;
+            return objects.Where(q => typeToExtract.IsAssignableFrom(q.GetType())).Select(q => (IW_2)q).ToList();
         }
 
         public Stream PrintToPDF(List<Object> forms, PrintParameters parameters)

@@ -30,9 +30,7 @@ namespace FireFormPDF.Forms2023
 
             // Keeps input order, which decides slot placement. A null entry throws, since GetType
             // is called on every item.
-            var result = objects.Where(q => thisType.IsAssignableFrom(q.GetType())).Select(q => (IW_2)q).ToList();
-
-            return result;
+            return objects.Where(q => thisType.IsAssignableFrom(q.GetType())).Select(q => (IW_2)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
