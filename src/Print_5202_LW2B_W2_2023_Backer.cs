@@ -27,10 +27,10 @@ namespace FireFormPDF.Forms2023
 
         public List<IW_2> ExtractOperableItems(List<object> objects)
         {
-            var thisType = typeof(IW_2);
+            var typeToExtract = typeof(IW_2);
 
             // Keeps input order. A null entry throws, since GetType is called on every item.
-            return objects.Where(q => thisType.IsAssignableFrom(q.GetType())).Select(q => (IW_2)q).ToList();
+            return objects.Where(q => typeToExtract.IsAssignableFrom(q.GetType())).Select(q => (IW_2)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
